@@ -67,7 +67,7 @@ namespace UnityEngine
 
         public void SendMessage(string methodName)
         {
-            foreach (Component component in components.ToArray())
+            foreach (Component component in components)
             {
                 Call(component, methodName);
             }
