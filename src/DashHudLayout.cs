@@ -65,7 +65,7 @@ namespace MeleeExpansion
 
             // "Ultrawide HUD Padding" is in canvas units; it insets the left and right anchors.
             float padding = Mathf.Max(0f, hudPaddingUnits) * gameScale;
-            float rightBase = padding + margin;
+            float left = padding + margin;
 
             float right = screenWidth - padding - margin - width;
             float horizontalCenter = (screenWidth - width) / 2f;
@@ -78,12 +78,12 @@ namespace MeleeExpansion
             switch (anchor)
             {
                 case DashHudAnchor.BottomCenter: x = horizontalCenter; y = bottom; break;
-                case DashHudAnchor.BottomLeft:   x = rightBase;        y = bottom; break;
+                case DashHudAnchor.BottomLeft:   x = left;             y = bottom; break;
                 case DashHudAnchor.MiddleRight:  x = right;            y = verticalCenter; break;
-                case DashHudAnchor.MiddleLeft:   x = rightBase;        y = verticalCenter; break;
+                case DashHudAnchor.MiddleLeft:   x = left;             y = verticalCenter; break;
                 case DashHudAnchor.TopRight:     x = right;            y = top; break;
                 case DashHudAnchor.TopCenter:    x = horizontalCenter; y = top; break;
-                case DashHudAnchor.TopLeft:      x = rightBase;        y = top; break;
+                case DashHudAnchor.TopLeft:      x = left;             y = top; break;
                 default:                         x = right;            y = bottom; break; // BottomRight
             }
 
