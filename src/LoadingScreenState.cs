@@ -9,10 +9,6 @@ namespace MeleeExpansion
     // UIManager.Instance.loadingOverlay.state == UIState.Shown.
     internal static class LoadingScreenState
     {
-        /// <summary>
-        /// Every failure path makes IsShown return false, which keeps the HUD visible instead of
-        /// hiding it.
-        /// </summary>
         private static bool resolved;
         private static bool unavailable;
         private static PropertyInfo pUIManagerInstance;  // UIManager.Instance (static)
@@ -20,6 +16,10 @@ namespace MeleeExpansion
         private static FieldInfo fOverlayState;          // LoadingOverlay.state
         private static object shownValue;                // UIState.Shown
 
+        /// <summary>
+        /// Every failure path makes IsShown return false, which keeps the HUD visible instead of
+        /// hiding it.
+        /// </summary>
         internal static bool IsShown()
         {
             if (!resolved)
